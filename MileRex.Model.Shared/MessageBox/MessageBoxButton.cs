@@ -1,0 +1,10 @@
+namespace MileRex.Model.Shared.MessageBox
+{
+    public enum MessageBoxButton
+    {
+        OK,
+        Cancel,
+        Yes,
+        No
+    }
+}
