@@ -1,7 +1,14 @@
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using MileRex.InstallationData;
+using MileRex.Model.Shared;
+using MileRex.Model.Shared.InstallationData;
 using MileRex.Model.Shared.MessageBox;
 using MileRex.Model.Shared.UIInteraction;
+using MileRex.ViewModels;
+using MileRex.ViewModels.ModelInteraction;
+using Ralvenor.Localization;
 using Ralvenor.Model.Shared.Enums;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -20,11 +27,11 @@ namespace MileRex.Tests
         internal static void Initialize()
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
-            Environment.SetEnvironmentVariable("HOME", Path.Combine(Root, "home"));
-            Environment.SetEnvironmentVariable("TMPDIR", Path.Combine(Root, "tmp"));
-            Directory.CreateDirectory(Path.Combine(Root, "tmp"));
+            // The folders must exist: GetFolderPath gives an empty path for a missing one.
+            foreach (var (variable, folder) in new[] { ("XDG_CONFIG_HOME", "config"), ("XDG_DATA_HOME", "data"), ("HOME", "home"), ("TMPDIR", "tmp") })
+                Environment.SetEnvironmentVariable(variable, Directory.CreateDirectory(Path.Combine(Root, folder)).FullName);
+            Localizer.Instance.AddAssemblies(new[] { Assembly.Load("MileRex.ViewModels") },
+                new[] { new KeyValuePair<string, string>("MileRex.ViewModels", "MileRex.UI") });
             AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(Root, true);
         }
 
@@ -43,6 +50,29 @@ namespace MileRex.Tests
                 $"[$00000409]\r\nProductName1=Program {id}\r\n", Encoding.GetEncoding(1251));
             File.WriteAllText(Path.Combine(folder, "prog.exe"), "program " + version);
             return folder;
+        }
+
+        /// <summary>
+        /// A distribution and the program installed from it into a folder of its own.
+        /// </summary>
+        public static (string id, string setup, string install) Install(string version = "1.0")
+        {
+            string id = NewId();
+            string setup = CreateDistribution(id, version);
+            string install = Path.Combine(NewFolder(), id);
+            InstallOperations.Execute(new InstallData(null, setup).GetProgramInfo(),
+                new ExecutionSetupParameters { SetupTask = SetupTaskEnum.Install, InstallDirectory = install, TargetGroup = "G" }, TestQuestions.Create(out _));
+            return (id, setup, install);
+        }
+
+        /// <summary>
+        /// The wizard as milerex.exe opens it for the distribution folder.
+        /// </summary>
+        public static MainViewModel Wizard(string setup, SetupTaskEnum task, out TestQuestions questions, params MessageBoxButton[] answers)
+        {
+            UIInteractionClass uiInteraction = TestQuestions.Create(out questions, answers);
+            return new MainViewModel(new InstallData(null, setup).GetProgramInfo(), new SetupAutoRunDetails { SetupTask = task },
+                uiInteraction, new MessageBoxService(uiInteraction), new HelpService());
         }
     }
 
