@@ -6,7 +6,7 @@ using MileRex.Model.Shared.InstallationData;
 using MileRex.Model.Shared.Tasks;
 using MileRex.UI;
 using MileRex.ViewModels;
-using Dao.Localization;
+using Ralvenor.Localization;
 using NLog;
 using System;
 using System.Collections.Generic;
@@ -23,7 +23,7 @@ internal class Program {
         try {
             NLogHelper.InitLogger(IOHelperShared.GetSetupLogFolder(), Path.GetFileNameWithoutExtension("milerex.exe"));
 
-            Localizer.Instance.AddAssemblies([Assembly.Load(nameof(MileRex) + ".ViewModels"), Assembly.Load("Dao.UI.Wpf")], [new KeyValuePair<string, string>(nameof(MileRex) + ".ViewModels", nameof(MileRex) + ".UI") ]);
+            Localizer.Instance.AddAssemblies([Assembly.Load(nameof(MileRex) + ".ViewModels"), Assembly.Load("Ralvenor.UI.Wpf")], [new KeyValuePair<string, string>(nameof(MileRex) + ".ViewModels", nameof(MileRex) + ".UI") ]);
 
             exitCode=new MileRexConsoleStarter(args).Run(task => new Executor().Execute(task, ( SetupProgramInfo m,  SetupAutoRunDetails n) => {
                 var t = new Thread(() => {

@@ -1,0 +1,3 @@
+@echo off
+echo Sample program 1.0
+pause
