@@ -86,7 +86,7 @@ namespace Setup
 
                     File.Copy(src, mileRexFileName, true);
 
-                    startupArgs = $" /UPGRADE /RNW=\"{renewFileName}\"";
+                    startupArgs = $" /UPGRADE /RNW=\"{Path.GetFullPath(renewFileName)}\"";
                     startUp = startUpPath;
                 }
                 else

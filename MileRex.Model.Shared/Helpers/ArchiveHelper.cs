@@ -15,16 +15,19 @@ namespace MileRex.Model.Shared.Helpers
             archive = null;
             if (!File.Exists(archiveFileName))
                 return false;
+            System.IO.Compression.ZipArchiveEntry entry;
             try
             {
                 archive = new ZipArchive(File.OpenRead(archiveFileName));
+                entry = archive.Entries.FirstOrDefault(m => string.Equals(m.FullName, entryName, StringComparison.OrdinalIgnoreCase));
             }
             catch (InvalidDataException)
             {
+                archive?.Dispose();
+                archive = null;
                 return false;
             }
 
-            var entry = archive.Entries.FirstOrDefault(m => string.Equals(m.FullName, entryName, StringComparison.OrdinalIgnoreCase));
             if (entry == null)
                 return false;
             Directory.CreateDirectory(targetDirectory);

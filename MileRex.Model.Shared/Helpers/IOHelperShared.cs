@@ -34,6 +34,10 @@ namespace MileRex.Model.Shared.Helpers
         public static bool IsNetworkPath(string path) =>
             path.Length > 1 && path[1] == ':' && new DriveInfo(path[..1]).DriveType == DriveType.Network;
 
-        public static string ExcludeTrailingPathDelimiter(string path) => Path.TrimEndingDirectorySeparator(path);
+        /// <summary>
+        /// Drops one trailing delimiter, even from a root ("D:\" gives "D:").
+        /// </summary>
+        public static string ExcludeTrailingPathDelimiter(string path) =>
+            path.EndsWith(Path.DirectorySeparatorChar) || path.EndsWith(Path.AltDirectorySeparatorChar) ? path[..^1] : path;
     }
 }

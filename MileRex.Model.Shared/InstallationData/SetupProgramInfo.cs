@@ -11,9 +11,11 @@ namespace MileRex.Model.Shared.InstallationData
         public string ProgramNameEng { get; set; }
 
         /// <summary>
-        /// The name in the UI language, or the other one when that is missing.
+        /// The name in the UI language, or the other one when that is missing or empty.
         /// </summary>
-        public string ProgramName => CommonInfo.IsEnglishUI ? ProgramNameEng ?? ProgramNameRu : ProgramNameRu ?? ProgramNameEng;
+        public string ProgramName => CommonInfo.IsEnglishUI
+            ? (string.IsNullOrEmpty(ProgramNameEng) ? ProgramNameRu : ProgramNameEng)
+            : (string.IsNullOrEmpty(ProgramNameRu) ? ProgramNameEng : ProgramNameRu);
         public string ProgramVersion { get; set; }
         /// <summary>
         /// Маска имён файлов обновления (Tmpl), например "PRG*.up*"

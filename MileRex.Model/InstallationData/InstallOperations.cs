@@ -53,7 +53,8 @@ namespace MileRex.InstallationData
                         break;
                     case SetupTaskEnum.Distrib:
                         progress.ReportStep($"Распаковка дистрибутива в \"{parameters.InstallDirectory}\"");
-                        ZipFile.ExtractToDirectory(programInfo.MainFile, parameters.InstallDirectory, true);
+                        using (var archive = new MileRex.Model.Shared.External.SystemIOCompression.Compression.ZipArchive(File.OpenRead(programInfo.MainFile)))
+                            archive.ExtractToDirectory(parameters.InstallDirectory, true);
                         result = new InstallData(null, parameters.InstallDirectory).GetProgramInfo();
                         break;
                 }
@@ -109,12 +110,14 @@ namespace MileRex.InstallationData
         }
 
         /// <summary>
-        /// Deletes the shortcut, and its group when nothing else is left in it.
+        /// Deletes the shortcut, and its group when nothing else is left in it; a missing group or
+        /// shortcut leaves nothing to remove.
         /// </summary>
         private static void RemoveShortcut(SetupProgramInfo programInfo)
         {
             string shortcutFileName = GetShortcutFileName(programInfo);
-            File.Delete(shortcutFileName);
+            if (File.Exists(shortcutFileName))
+                File.Delete(shortcutFileName);
             string group = Path.GetDirectoryName(shortcutFileName);
             if (Directory.Exists(group) && !Directory.EnumerateFileSystemEntries(group).Any())
                 Directory.Delete(group);

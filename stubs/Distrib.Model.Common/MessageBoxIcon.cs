@@ -3,10 +3,8 @@ namespace Ralvenor.Model.Shared.Enums
 {
     public enum MessageBoxIcon
     {
-        None,
         Information,
         Question,
-        Warning,
         Error
     }
 }

@@ -73,6 +73,7 @@ namespace MileRex.Tests
             InstallOperations.Execute(installed, new ExecutionSetupParameters { SetupTask = SetupTaskEnum.Reregister }, ui);
             Assert.Equal("Группа2", InstalledPrograms.Find(id).TargetGroup);
 
+            Directory.Delete(Path.GetDirectoryName(InstallOperations.GetShortcutFileName(installed)), true);
             results = InstallOperations.Execute(installed, new ExecutionSetupParameters { SetupTask = SetupTaskEnum.Remove }, ui);
             Assert.True(results.Success);
             Assert.False(results.ResultProgramInfo.IsProgramInstalled);
@@ -113,14 +114,7 @@ namespace MileRex.Tests
         public void Operations_DistribUnpacksSelfExtractingArchive()
         {
             string id = TestSupport.NewId();
-            string archive = Path.Combine(TestSupport.NewFolder(), "setup.exe");
-            using (FileStream stream = File.Create(archive))
-            {
-                stream.Write(new byte[] { 0x4D, 0x5A, 1, 2, 3 });
-                using var zip = new ZipArchive(stream, ZipArchiveMode.Create);
-                foreach (string file in Directory.GetFiles(TestSupport.CreateDistribution(id)))
-                    zip.CreateEntryFromFile(file, Path.GetFileName(file));
-            }
+            string archive = TestSupport.CreateArchive("setup.exe", new byte[] { 0x4D, 0x5A, 1, 2, 3 }, TestSupport.CreateDistribution(id));
 
             string target = Path.Combine(TestSupport.NewFolder(), "UP");
             ExecutionSetupResults results = InstallOperations.Execute(new SetupProgramInfo { MainFile = archive },

@@ -1,4 +1,3 @@
-using System.IO.Compression;
 using System.Reflection;
 using MileRex.Model.Shared.InstallationData;
 using Setup;
@@ -67,13 +66,7 @@ namespace MileRex.Tests
         public void SetupProgramInfo_ReadFromArchive(string archiveName, byte[] stub)
         {
             string id = NewId();
-            string archive = Path.Combine(NewFolder(), archiveName);
-            using (FileStream stream = File.Create(archive))
-            {
-                stream.Write(stub);
-                using var zip = new ZipArchive(stream, ZipArchiveMode.Create);
-                zip.CreateEntryFromFile(Path.Combine(CreateDistribution(id, "4.2"), "setup.ini"), "setup.ini");
-            }
+            string archive = CreateArchive(archiveName, stub, CreateDistribution(id, "4.2"));
 
             string current = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(NewFolder());

@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -50,6 +51,17 @@ namespace MileRex.Tests
                 $"[$00000409]\r\nProductName1=Program {id}\r\n", Encoding.GetEncoding(1251));
             File.WriteAllText(Path.Combine(folder, "prog.exe"), "program " + version);
             return folder;
+        }
+
+        /// <summary>
+        /// An archive as copy /b makes it: the stub followed by a zip of the folder written on its own.
+        /// </summary>
+        public static string CreateArchive(string archiveName, byte[] stub, string folder)
+        {
+            string archive = Path.Combine(NewFolder(), archiveName);
+            ZipFile.CreateFromDirectory(folder, archive + ".zip");
+            File.WriteAllBytes(archive, stub.Concat(File.ReadAllBytes(archive + ".zip")).ToArray());
+            return archive;
         }
 
         /// <summary>

@@ -28,6 +28,11 @@ namespace MileRex.ViewModels.Base
             _executionSetupParameters = executionSetupParameters;
             _uiInteraction = uiInteraction;
             _messageBoxService = messageBoxService;
+            PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(NextNotAvailable))
+                    OnPropertyChanged(nameof(ShowNextButtonToolTip));
+            };
         }
 
         public bool ButtonVisiblePrev { get; protected set; }
