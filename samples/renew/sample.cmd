@@ -1,0 +1,3 @@
+@echo off
+echo Sample program 2.0
+pause
