@@ -119,12 +119,12 @@ namespace Setup
         }
 
         /// <summary>
-        /// Rebuilds the argument string for the engine without /STARTEDEVENT and re-quotes
+        /// Rebuilds the argument string for the engine without /STARTEDEVENT in any case and re-quotes
         /// non-empty values, e.g. /LANGUAGE="ru".
         /// </summary>
         public string GetArgString()
         {
-            return string.Join(" ", _arguments.Where((m) => !string.Equals(m.Key, ArgumentNameStartedEvent)).Select((m) => string.IsNullOrEmpty(m.Value) ? m.Key : m.Key + "=\"" + m.Value + "\""));
+            return string.Join(" ", _arguments.Where((m) => !string.Equals(m.Key, ArgumentNameStartedEvent, System.StringComparison.OrdinalIgnoreCase)).Select((m) => string.IsNullOrEmpty(m.Value) ? m.Key : m.Key + "=\"" + m.Value + "\""));
         }
     }
 }

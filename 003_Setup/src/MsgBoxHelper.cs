@@ -25,9 +25,7 @@ namespace Setup
         public void ShowErrorMessageBox(string message)
         {
             _logger?.Error(message);
-            // The message is logged here and again inside the private overload, so it appears
-            // twice in the log.
-            ShowErrorMessageBox(message, true);
+            ShowErrorMessageBox(message, false);
         }
         private void ShowErrorMessageBox(string message, bool writeLog)
         {

@@ -80,10 +80,12 @@ namespace Setup
                 if (string.IsNullOrEmpty(targetFile))
                     targetFile = GetArchive(".zip", startUpCont);
 
-                // The message box is shown, but execution goes on into the thread with an empty
-                // targetFile.
+                // With no archive found the error is shown and setup ends without unpacking.
                 if (string.IsNullOrEmpty(targetFile))
+                {
                     msgBoxHelper.ShowErrorMessageBox(new ArchiveNotFoundException().Message);
+                    return;
+                }
 
                 // Runs on a foreground STA thread: WPF needs STA, and a non-background thread
                 // keeps the process alive after Main logs its exit and returns.

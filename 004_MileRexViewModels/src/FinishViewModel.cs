@@ -59,7 +59,7 @@ namespace MileRex.ViewModels
             if (!string.IsNullOrEmpty(executionSetupParameters.InstallDirectory))
             {
                 _programMainFileFullName = Path.Combine(executionSetupParameters.InstallDirectory,
-                    programInfo.MainFile ?? string.Empty);
+                    _setupProgramInfo.MainFile ?? string.Empty);
             }
 
 
