@@ -144,14 +144,14 @@ namespace MileRex.UI
         /// <param name="setupProgramInfo">Информация об устанавливаемой программе</param>
         /// <param name="setupAutoRunDetails">Параметры для автоустановки</param>
         /// <param name="parentWindow">Родительское окно</param>
-        /// <param name="_ownerHandler">Дескриптор родительского окна (Наследует ParentWindow)</param>
+        /// <param name="ownerHandle">Дескриптор родительского окна (Наследует ParentWindow)</param>
         /// <param name="executionSetupResults">Объект с информацией о результатах установки</param>
         /// <returns>Результат установки</returns>
         public bool Start(
             SetupProgramInfo setupProgramInfo,
             SetupAutoRunDetails setupAutoRunDetails,
             Window parentWindow,
-            nint _ownerHandler,
+            nint ownerHandle,
             out ExecutionSetupResults executionSetupResults)
         {
             // Overload that uses automatic progress handling and WPF question dialogs.
@@ -160,7 +160,7 @@ namespace MileRex.UI
                 setupAutoRunDetails,
                 new UIInteractionClass(new ProgressInteractionAuto(), new UserQuestionsHandlerWpf()),
                 parentWindow,
-                _ownerHandler,
+                ownerHandle,
                 out executionSetupResults);
         }        
 
@@ -171,7 +171,7 @@ namespace MileRex.UI
         /// <param name="setupAutoRunDetails">Параметры для автоустановки</param>
         /// <param name="uiInteraction">Объект, взаимодействуюший с пользователем</param>
         /// <param name="parentWindow">Родительское окно</param>
-        /// <param name="_ownerHandler">Дескриптор родительского окна (Наследует ParentWindow)</param>
+        /// <param name="ownerHandle">Дескриптор родительского окна (Наследует ParentWindow)</param>
         /// <param name="executionSetupResults">Объект с информацией о результатах установки</param>
         /// <returns>Результат установки</returns>
         public bool Start(
@@ -179,7 +179,7 @@ namespace MileRex.UI
             SetupAutoRunDetails setupAutoRunDetails,
             UIInteractionClass uiInteraction,
             Window parentWindow,
-            nint _ownerHandler,
+            nint ownerHandle,
             out ExecutionSetupResults executionSetupResults)
         {
             // The help service is disposed when Start returns, which is after the modal dialog has
@@ -187,7 +187,7 @@ namespace MileRex.UI
             using var helpService = new HelpService();
            
             // Создание ModelView и окна, который будут отображать работу установщика
-            var _viewModel = new MainViewModel(
+            var viewModel = new MainViewModel(
                 setupProgramInfo,
                 setupAutoRunDetails,
                 uiInteraction,
@@ -195,10 +195,10 @@ namespace MileRex.UI
                 helpService);
 
             // ShowDialog blocks until the window closes, so the results read below are final.
-            new WpfDialogHelper<MainViewModel>(_viewModel, new MainWindow(), parentWindow, _ownerHandler)
+            new WpfDialogHelper<MainViewModel>(viewModel, new MainWindow(), parentWindow, ownerHandle)
                 .ShowDialog();
 
-            executionSetupResults = _viewModel.ExecutionSetupResults;
+            executionSetupResults = viewModel.ExecutionSetupResults;
             // Success means no error messages were recorded, whatever the results object holds.
             return !uiInteraction.ResultMessagesHandler.ContainsErrors;
         }

@@ -24,8 +24,8 @@ namespace MileRex.ViewModels
 
         public FinishViewModel(MainViewActions mainViewActions, SetupProgramInfo programInfo,
             ExecutionSetupParameters executionSetupParameters, FinishDetails finishDetails,
-            UIInteractionClass uiInteraction, IMessageBox _messageBoxService)
-            : base(mainViewActions, programInfo, executionSetupParameters, uiInteraction, _messageBoxService)
+            UIInteractionClass uiInteraction, IMessageBox messageBoxService)
+            : base(mainViewActions, programInfo, executionSetupParameters, uiInteraction, messageBoxService)
         {
             ButtonVisiblePrev = false;
             ButtonVisibleCancel = true;

@@ -213,23 +213,23 @@ namespace Setup
                 try
                 {
                     // Resource type 24 is RT_MANIFEST, and "#1" is its ordinal name.
-                    IntPtr intPtr = Kernel32.FindResource(module, "#1", 24U);
-                    if (intPtr != IntPtr.Zero)
+                    IntPtr resourceInfo = Kernel32.FindResource(module, "#1", 24U);
+                    if (resourceInfo != IntPtr.Zero)
                     {
                         _logger.Info($"Манифест найден.");
 
-                        int sizeOfResource = Kernel32.SizeofResource(module, intPtr);
+                        int sizeOfResource = Kernel32.SizeofResource(module, resourceInfo);
                         if (sizeOfResource > 0)
                         {
-                            IntPtr num5 = Kernel32.LoadResource(module, intPtr);
-                            if (num5 != IntPtr.Zero)
+                            IntPtr resourceData = Kernel32.LoadResource(module, resourceInfo);
+                            if (resourceData != IntPtr.Zero)
                             {
                                 _logger.Info("Манифест загружен.");
 
                                 string manifest = "";
                                 try
                                 {
-                                    IntPtr data = Kernel32.LockResource(num5);
+                                    IntPtr data = Kernel32.LockResource(resourceData);
                                     byte[] buffer = new byte[sizeOfResource];
                                     Marshal.Copy(data, buffer, 0, sizeOfResource);
                                     // The manifest bytes are decoded as UTF-8; a leading byte
@@ -239,7 +239,7 @@ namespace Setup
                                 }
                                 finally
                                 {
-                                    Kernel32.FreeResource(num5);
+                                    Kernel32.FreeResource(resourceData);
                                 }
                                 if (!string.IsNullOrEmpty(manifest))
                                 {

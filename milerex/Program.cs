@@ -25,18 +25,18 @@ internal class Program {
 
             Localizer.Instance.AddAssemblies([Assembly.Load(nameof(MileRex) + ".ViewModels"), Assembly.Load("Ralvenor.UI.Wpf")], [new KeyValuePair<string, string>(nameof(MileRex) + ".ViewModels", nameof(MileRex) + ".UI") ]);
 
-            exitCode=new MileRexConsoleStarter(args).Run(task => new Executor().Execute(task, ( SetupProgramInfo m,  SetupAutoRunDetails n) => {
-                var t = new Thread(() => {
-                    _ = new Starter().Start(m, n, null, IntPtr.Zero, out var _);
+            exitCode=new MileRexConsoleStarter(args).Run(task => new Executor().Execute(task, ( SetupProgramInfo setupProgramInfo,  SetupAutoRunDetails setupAutoRunDetails) => {
+                var thread = new Thread(() => {
+                    _ = new Starter().Start(setupProgramInfo, setupAutoRunDetails, null, IntPtr.Zero, out var _);
                 });
                 // WPF windows need a single-threaded apartment thread, so the setup screens run on
                 // their own STA thread.
-                t.SetApartmentState(ApartmentState.STA);
-                t.IsBackground = false;
-                t.Start();
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.IsBackground = false;
+                thread.Start();
                 // Join blocks the task until the setup screens close, so Run cannot finish while
                 // the UI is still open.
-                t.Join();
+                thread.Join();
             }));
             return;
         } catch (Exception e) {
