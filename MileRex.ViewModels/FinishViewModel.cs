@@ -104,7 +104,7 @@ namespace MileRex.ViewModels
         /// to ErrorList are not seen by copy or save.
         /// </summary>
         private Helpers.ErrorsTakingHelper ErrorsTakingHelper => _errorsTakingHelper ??=
-            _errorsTakingHelper = new Helpers.ErrorsTakingHelper(_messageBoxService, _uiInteraction,
+            new Helpers.ErrorsTakingHelper(_messageBoxService, _uiInteraction,
                 string.Join(Environment.NewLine + Environment.NewLine, ErrorList),
                 _mainViewActions.GetHandle());
 

@@ -32,18 +32,13 @@ namespace Setup
 
         public void Run()
         {
-            string eventProgramName = _command.GetArgValue(Command.ArgumentNameStartedEvent);
-            string language = _command.GetArgValue(Command.ArgumentNameLanguage);
-
             string startupArgs = string.Empty;
             string mileRexFileName = string.Empty;
             string startUpPath = string.Empty;
-            bool asInvokerArg = false;
             // /CHECK forces the same unchanged-manifest path as /ASINVOKER.
             bool AsInvoker() => _command.ArgExists(Command.ArgumentNameAsInvoker) || _command.ArgExists(Command.ArgumentNameCheck);
 
             bool doWait = false;
-            bool isAutostart = false;
 
             string startUp = CmdHelper.CorrectParamFromDelphi(_command.GetArgValue(Command.ArgumentNameStartup));
             string startUpCont = CmdHelper.CorrectParamFromDelphi(_command.GetArgValue(Command.ArgumentNameStartupCont));
@@ -137,7 +132,7 @@ namespace Setup
                     // and also places a copy of this launcher beside the engine, to be run instead
                     // of it.
                     bool hasRightToInst = File.Exists(Path.Combine(startUpPath, "InstCfg.ini"));
-                    SetPermLevel(mileRexFileName, hasRightToInst || asInvokerArg ? "highestAvailable" : "requireAdministrator");
+                    SetPermLevel(mileRexFileName, hasRightToInst ? "highestAvailable" : "requireAdministrator");
                     if (hasRightToInst)
                     {
                         mileRexFileName = Path.Combine(Path.GetDirectoryName(mileRexFileName), "setup.exe");

@@ -103,7 +103,7 @@ namespace MileRex.ViewModels.SupportRequest
                 // construction. Messages are separated by a blank line.
                 if (_errorsTakingHelper == null)
 
-                    _errorsTakingHelper = _errorsTakingHelper =
+                    _errorsTakingHelper =
                         new ErrorsTakingHelper(_messageBoxService, _uiInteraction, string.Join(System.Environment.NewLine + System.Environment.NewLine, ErrorList.Select(m=>m.Message)), _mainViewActions.GetHandle());
 
                 return _errorsTakingHelper;
